@@ -4,7 +4,6 @@ using Agent.Plugins.MetricsFromStaticTargets.Models;
 using Agent.Plugins.MetricsFromStaticTargets.Models.ServicesConfigs;
 using Agent.Plugins.MetricsFromStaticTargets.Models.TaskConfigs;
 using Agent.Plugins.MetricsFromStaticTargets.Services;
-using Agent.Plugins.MetricsFromStaticTargets.Services.Interfaces;
 
 using Mapster;
 
@@ -99,7 +98,8 @@ public class MetricsGetter : IMetricsGetter
     {
         var baseAddress = config.Uri.Replace("$.baseUri/", _settings.Value.BaseUri);
 
-        client.BaseAddress = new Uri($"{config.Scheme}://{baseAddress}");
+        // BaseUri carries its own scheme; a plain host:port target takes the configured one.
+        client.BaseAddress = new Uri(baseAddress.Contains("://") ? baseAddress : $"{config.Scheme}://{baseAddress}");
         client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("text/plain"));
         client.DefaultRequestHeaders.TryAddWithoutValidation("Content-Type", "application/json");
         client.Timeout = TimeSpan.FromSeconds(config.Timeout);

@@ -3,7 +3,6 @@ using System.Net.Http.Headers;
 using Agent.Plugins.MetricsFromStaticTargets.Models;
 using Agent.Plugins.MetricsFromStaticTargets.Models.ServicesConfigs;
 using Agent.Plugins.MetricsFromStaticTargets.Services;
-using Agent.Plugins.MetricsFromStaticTargets.Services.Interfaces;
 
 using Google.Protobuf;
 
