@@ -35,6 +35,19 @@ public class MetricsSenderTests
         Assert.Equal(0, failure.GetProperty("metricsSentCount").GetInt32());
     }
 
+    [Fact]
+    public async Task PushMetrics_StopsWithoutRetryingOnceCancelled()
+    {
+        using var receiver = new TestServer(_ => (204, ""));
+        using var host = new PluginHost();
+        var config = Config(receiver, remoteTimeout: 1);
+        config.CancellationToken = new CancellationToken(true);
+
+        await Assert.ThrowsAsync<StepFailedException>(() => host.Get<IMetricsSender>().PushMetrics(config, Series(1)));
+        // The step ends on the cancellation itself, not on the remote timeout's failure.
+        Assert.DoesNotContain(host.Events, logEvent => logEvent.TryGetProperty("metricsSentCount", out _));
+    }
+
     private static MetricsSenderConfig Config(TestServer receiver, double remoteTimeout) => new()
     {
         Url = $"http://{receiver.Address}/write",

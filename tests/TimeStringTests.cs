@@ -1,4 +1,5 @@
 using System.ComponentModel.DataAnnotations;
+using System.Globalization;
 using Agent.Plugins.MetricsFromStaticTargets.Extensions;
 using Agent.Plugins.MetricsFromStaticTargets.Models.TaskConfigs;
 
@@ -14,6 +15,21 @@ public class TimeStringTests
     [InlineData("10s", 10)]
     [InlineData("2m", 120)]
     public void ToSeconds_ReadsTheUnit(string value, double seconds) => Assert.Equal(seconds, value.ToSeconds(), 6);
+
+    [Fact]
+    public void ToSeconds_ReadsADecimalPointInAnyCulture()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+        try
+        {
+            Assert.Equal(0.5, "0.5s".ToSeconds());
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
 
     [Fact]
     public void ToSeconds_RejectsAnotherUnit() => Assert.Throws<NotSupportedException>(() => "10h".ToSeconds());

@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace Agent.Plugins.MetricsFromStaticTargets.Extensions;
 
 /// <summary>
@@ -14,21 +16,21 @@ public static class TimeStringExtension
     public static double ToSeconds(this string value)
     {
         // "ms" must be checked before "s", because "30ms" also ends with "s". Example: "30ms"
-        // gives 0.03 and "2m" gives 120. Parsing uses the current culture, and any other suffix
-        // throws NotSupportedException.
+        // gives 0.03 and "2m" gives 120. Numbers are read with the invariant culture ("0.5s"), and
+        // any other suffix throws NotSupportedException.
         if (value.EndsWith("ms"))
         {
-            return double.Parse(value[..^2]) / 1000;
+            return double.Parse(value[..^2], CultureInfo.InvariantCulture) / 1000;
         }
 
         if (value.EndsWith("s"))
         {
-            return double.Parse(value[..^1]);
+            return double.Parse(value[..^1], CultureInfo.InvariantCulture);
         }
 
         if (value.EndsWith("m"))
         {
-            return double.Parse(value[..^1]) * 60;
+            return double.Parse(value[..^1], CultureInfo.InvariantCulture) * 60;
         }
 
         throw new NotSupportedException();

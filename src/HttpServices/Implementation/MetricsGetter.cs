@@ -129,11 +129,11 @@ public class MetricsGetter : IMetricsGetter
     {
         var credentials = config.Credentials;
 
-        // A non-blank credentials file takes precedence over inline credentials. The file content
-        // is used verbatim, including any trailing newline.
+        // A non-blank credentials file takes precedence over inline credentials. The file's trailing
+        // line break is not part of the credentials.
         if (!string.IsNullOrWhiteSpace(config.CredentialsFile))
         {
-            credentials = File.ReadAllText(config.CredentialsFile);
+            credentials = File.ReadAllText(config.CredentialsFile).TrimEnd('\r', '\n');
         }
 
         client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(
@@ -146,11 +146,11 @@ public class MetricsGetter : IMetricsGetter
     {
         var password = config.Password;
 
-        // A non-blank password file overrides the inline password and is read as-is, so a trailing
-        // newline becomes part of the password.
+        // A non-blank password file overrides the inline password; its trailing line break is not
+        // part of the password.
         if (!string.IsNullOrWhiteSpace(config.PasswordFile))
         {
-            password = File.ReadAllText(config.PasswordFile);
+            password = File.ReadAllText(config.PasswordFile).TrimEnd('\r', '\n');
         }
             
         var linkToMetrics = client.DefaultRequestHeaders;

@@ -115,11 +115,10 @@ public class MetricsSender : IMetricsSender
                     sentCount += request.Timeseries.Count;
                     restMeterics = restMeterics.Skip(config.MaxSamplesPerSend);
                 }
-                catch (Exception exception)
+                catch (Exception exception) when (!config.CancellationToken.IsCancellationRequested)
                 {
-                    // The delay ignores the cancellation token, so cancellation takes effect only
-                    // at the next send.
-                    await Task.Delay(TimeSpan.FromSeconds(backoff));
+                    // A cancelled token is not retried: it ends the step, during a send or a delay.
+                    await Task.Delay(TimeSpan.FromSeconds(backoff), config.CancellationToken);
                     backoff = Math.Min(backoff * 2, config.MaxBackoff);
                     lastException = exception;
                 }
@@ -148,10 +147,11 @@ public class MetricsSender : IMetricsSender
         // The protobuf bytes are Snappy block-compressed before being posted with the protobuf
         // content type.
         var data = Snappy.Encode(request.ToByteArray());
-        var content = new ByteArrayContent(data);
+        using var content = new ByteArrayContent(data);
 
         content.Headers.ContentType = new MediaTypeHeaderValue(ProtobufContentType);
-        (await client.PostAsync(uri, content, config.CancellationToken)).EnsureSuccessStatusCode();
+        using var response = await client.PostAsync(uri, content, config.CancellationToken);
+        response.EnsureSuccessStatusCode();
     }
 
     private Uri GetUri(MetricsSenderConfig config)

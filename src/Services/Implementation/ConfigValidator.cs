@@ -81,8 +81,8 @@ public class ConfigValidator : IConfigValidator
     }
 
     /// <summary>
-    /// Each error is keyed by member name; a result naming no members adds nothing, and two errors
-    /// on the same member make Add throw.
+    /// Each error is keyed by member name; a result naming no members adds nothing, and of two errors
+    /// on the same member the first is kept.
     /// </summary>
     internal static LogEvent CreateLogEvent(EventLoggerConfig logConfig, List<ValidationResult> results)
     {
@@ -94,7 +94,7 @@ public class ConfigValidator : IConfigValidator
         {
             foreach (var memberName in result.MemberNames)
             {
-                logEvent.Messages.Add(memberName, result.ErrorMessage);
+                logEvent.Messages.TryAdd(memberName, result.ErrorMessage);
             }
         }
 
