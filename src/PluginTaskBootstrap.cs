@@ -1,4 +1,5 @@
 using System;
+using Agent.Plugins.MetricsFromStaticTargets.Configuration;
 using Agent.Plugins.MetricsFromStaticTargets.HttpServices;
 using Agent.Plugins.MetricsFromStaticTargets.HttpServices.Implementation;
 using Agent.Plugins.MetricsFromStaticTargets.Services;
@@ -17,12 +18,9 @@ namespace Agent.Plugins.MetricsFromStaticTargets;
 /// </summary>
 public class PluginTaskBootstrap : IPluginTaskBootstrap
 {
-    private string Name => "Metrics From Static Targets";
-    private string Command => "metricsFromStaticTargets";
-
     public PluginTask PluginTask => new(
-        Name,
-        Command,
+        PluginConstants.PluginLongName,
+        PluginConstants.PluginShortName,
         typeof(PluginTaskStrategy));
 
     public void RegisterServiceProvider(IServiceCollection services, IConfiguration configuration)

@@ -1,5 +1,6 @@
 using System.Net.Http.Headers;
 
+using Agent.Plugins.MetricsFromStaticTargets.Configuration;
 using Agent.Plugins.MetricsFromStaticTargets.Models;
 using Agent.Plugins.MetricsFromStaticTargets.Models.ServicesConfigs;
 using Agent.Plugins.MetricsFromStaticTargets.Models.TaskConfigs;
@@ -96,7 +97,7 @@ public class MetricsGetter : IMetricsGetter
 
     private void ConfigureClient(HttpClient client, MetricsGetterConfig config)
     {
-        var baseAddress = config.Uri.Replace("$.baseUri/", _settings.Value.BaseUri);
+        var baseAddress = config.Uri.Replace(PluginConstants.BaseUriPlaceholder, _settings.Value.BaseUri);
 
         // BaseUri carries its own scheme; a plain host:port target takes the configured one.
         client.BaseAddress = new Uri(baseAddress.Contains("://") ? baseAddress : $"{config.Scheme}://{baseAddress}");

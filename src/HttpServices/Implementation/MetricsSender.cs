@@ -1,5 +1,6 @@
 using System.Net.Http.Headers;
 
+using Agent.Plugins.MetricsFromStaticTargets.Configuration;
 using Agent.Plugins.MetricsFromStaticTargets.Models;
 using Agent.Plugins.MetricsFromStaticTargets.Models.ServicesConfigs;
 using Agent.Plugins.MetricsFromStaticTargets.Services;
@@ -80,8 +81,8 @@ public class MetricsSender : IMetricsSender
             var uri = GetUri(config);
 
             using var client = _httpClientFactory.CreateClient();
-            client.DefaultRequestHeaders.TryAddWithoutValidation("X-Ixlevio-Userspace-Id", config.UserspaceId.ToString());
-            client.DefaultRequestHeaders.TryAddWithoutValidation("X-Ixlevio-Stream-Key", config.StreamKey);
+            client.DefaultRequestHeaders.TryAddWithoutValidation(PluginConstants.UserspaceHeader, config.UserspaceId.ToString());
+            client.DefaultRequestHeaders.TryAddWithoutValidation(PluginConstants.StreamKeyHeader, config.StreamKey);
 
             // The lazy Skip/Take chain re-enumerates the source from the start on every iteration.
             // A source that cannot be enumerated twice will break this loop.
@@ -158,10 +159,10 @@ public class MetricsSender : IMetricsSender
     {
         // Everything after the last "$.baseUri/" is resolved against BaseUri with standard Uri
         // rules, so a BaseUri without a trailing slash loses its final path segment.
-        if (config.Url.Contains("$.baseUri/"))
+        if (config.Url.Contains(PluginConstants.BaseUriPlaceholder))
         {
             var baseUri = new Uri(_settings.Value.BaseUri);
-            var uriPath = config.Url.Split("$.baseUri/").Last();
+            var uriPath = config.Url.Split(PluginConstants.BaseUriPlaceholder).Last();
             return new Uri(baseUri, uriPath);
         }
 

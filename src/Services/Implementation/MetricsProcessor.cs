@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Agent.Plugins.MetricsFromStaticTargets.Configuration;
 using Agent.Plugins.MetricsFromStaticTargets.Models;
 using Agent.Plugins.MetricsFromStaticTargets.Models.ServicesConfigs;
 using Fennel.CSharp;
@@ -85,10 +86,10 @@ public class MetricsProcessor : IMetricsProcessor
                 ts.Labels.AddRange(m.Labels.Select(x => new Label { Name = x.Key, Value = x.Value }));
 
                 if (!string.IsNullOrEmpty(config.Target))
-                    ts.Labels.Add(new Label { Name = "target", Value = config.Target });
+                    ts.Labels.Add(new Label { Name = PluginConstants.MetricsRequestLabels.TargetLabelName, Value = config.Target });
 
                 if (!string.IsNullOrEmpty(config.JobName))
-                    ts.Labels.Add(new Label { Name = "job", Value = config.JobName });
+                    ts.Labels.Add(new Label { Name = PluginConstants.MetricsRequestLabels.JobLabelName, Value = config.JobName });
 
                 if (config.Labels != null)
                     ts.Labels.AddRange(config.Labels.Select(x => new Label { Name = x.Key, Value = x.Value }));
