@@ -30,19 +30,19 @@ public class ConfigValidator : IConfigValidator
 
         try
         {
-            await _eventLogger.SendLog(logConfig, LogEventGenerator.GetStepBeginEvent(logConfig, StepName.ValidateParameters));
+            await _eventLogger.SendLog(logConfig, LogEventGenerator.GetStepBeginEvent(logConfig, CurrentStepName));
 
             await TryToConvertDictionaryToTaskConfig(logConfig, variables);
 
             await ValidateParameters(logConfig, config);
 
-            await _eventLogger.SendLog(logConfig, LogEventGenerator.GetStepCompleteEvent(logConfig, StepName.ValidateParameters, stepBeginAt));
+            await _eventLogger.SendLog(logConfig, LogEventGenerator.GetStepCompleteEvent(logConfig, CurrentStepName, stepBeginAt));
         }
         catch (Exception ex) when (ex is not StepFailedException)
         {
-            await _eventLogger.SendLog(logConfig, LogEventGenerator.GetStepExceptionEvent(logConfig, StepName.ValidateParameters, ex));
+            await _eventLogger.SendLog(logConfig, LogEventGenerator.GetStepExceptionEvent(logConfig, CurrentStepName, ex));
 
-            throw new StepFailedException(StepName.ValidateParameters);
+            throw new StepFailedException(CurrentStepName);
         }
     }
 
@@ -56,13 +56,13 @@ public class ConfigValidator : IConfigValidator
         }
         catch (Exception e)
         {
-            var logEvent = LogEventGenerator.GetStepExceptionEvent(logConfig, StepName.ValidateParameters, e);
+            var logEvent = LogEventGenerator.GetStepExceptionEvent(logConfig, CurrentStepName, e);
 
             logEvent.Messages.Add("validationFailCause", "conversionError");
 
             await _eventLogger.SendLog(logConfig, logEvent);
 
-            throw new StepFailedException(StepName.ValidateParameters);
+            throw new StepFailedException(CurrentStepName);
         }
     }
 
@@ -76,7 +76,7 @@ public class ConfigValidator : IConfigValidator
         {
             await _eventLogger.SendLog(config, CreateLogEvent(config, results));
 
-            throw new StepFailedException(StepName.ValidateParameters);
+            throw new StepFailedException(CurrentStepName);
         }
     }
 
@@ -86,7 +86,7 @@ public class ConfigValidator : IConfigValidator
     /// </summary>
     internal static LogEvent CreateLogEvent(EventLoggerConfig logConfig, List<ValidationResult> results)
     {
-        var logEvent = LogEventGenerator.GetStepFailedEvent(logConfig, StepName.ValidateParameters);
+        var logEvent = LogEventGenerator.GetStepFailedEvent(logConfig, CurrentStepName);
 
         logEvent.Messages.Add("validationFailCause", "parametersValidationError");
 

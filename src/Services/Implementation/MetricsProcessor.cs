@@ -30,7 +30,7 @@ public class MetricsProcessor : IMetricsProcessor
         {
             var result = ProcessCore(config, metricLines);
 
-            var stepCompleteEvent = LogEventGenerator.GetStepCompleteEvent(logConfig, StepName.ProcessMetrics, stepBeginAt);
+            var stepCompleteEvent = LogEventGenerator.GetStepCompleteEvent(logConfig, CurrentStepName, stepBeginAt);
 
             stepCompleteEvent.Messages.Add("metricLinesCount", metricLines.Count());
             stepCompleteEvent.Messages.Add("metricsCount", result.Count());
@@ -41,9 +41,9 @@ public class MetricsProcessor : IMetricsProcessor
         }
         catch (Exception ex)
         {
-            await _eventLogger.SendLog(logConfig, LogEventGenerator.GetStepExceptionEvent(logConfig, StepName.ProcessMetrics, ex));
+            await _eventLogger.SendLog(logConfig, LogEventGenerator.GetStepExceptionEvent(logConfig, CurrentStepName, ex));
 
-            throw new StepFailedException(StepName.ProcessMetrics);
+            throw new StepFailedException(CurrentStepName);
         }
     }
 
