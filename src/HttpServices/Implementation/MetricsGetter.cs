@@ -1,3 +1,4 @@
+using System.Net;
 using System.Net.Http.Headers;
 
 using Agent.Plugins.MetricsFromStaticTargets.Configuration;
@@ -59,8 +60,7 @@ public class MetricsGetter : IMetricsGetter
             using var handler = ConfigureHttpClientHandler(config.FollowRedirects);
             using var client = new HttpClient(handler);
             ConfigureClient(client, config);
-            var path = config.MetricsPath;
-            using var response = await client.GetAsync(path, config.CancellationToken);
+            using var response = await client.GetAsync(config.MetricsPath, config.CancellationToken);
             // Non-2xx status throws here and is reported through the catch block as a failed step.
             response.EnsureSuccessStatusCode();
 
@@ -119,10 +119,7 @@ public class MetricsGetter : IMetricsGetter
 
         if (config.EnableHttp2)
         {
-            client.DefaultRequestVersion = new Version(
-                major: 2,
-                minor: 0
-            );
+            client.DefaultRequestVersion = HttpVersion.Version20;
         }
     }
         
@@ -153,10 +150,8 @@ public class MetricsGetter : IMetricsGetter
         {
             password = File.ReadAllText(config.PasswordFile).TrimEnd('\r', '\n');
         }
-            
-        var linkToMetrics = client.DefaultRequestHeaders;
 
-        linkToMetrics.Authorization = new AuthenticationHeaderValue(
+        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(
             scheme: "Basic",
             parameter: Convert.ToBase64String(
                 System.Text.Encoding.UTF8.GetBytes(
