@@ -86,8 +86,8 @@ public class MetricsSender : IMetricsSender
 
             // The lazy Skip/Take chain re-enumerates the source from the start on every iteration.
             // A source that cannot be enumerated twice will break this loop.
-            var restMeterics = metrics;
-            while (restMeterics.Any())
+            var restMetrics = metrics;
+            while (restMetrics.Any())
             {
                 // RemoteTimeout bounds the whole step, including all retries and delays, not a
                 // single request. The check runs only between attempts, so one slow request can
@@ -111,10 +111,10 @@ public class MetricsSender : IMetricsSender
                     var request = new WriteRequest();
                     // A batch of at most MaxSamplesPerSend series. If it fails, the same batch is
                     // retried, and the cursor advances only after a successful send.
-                    request.Timeseries.AddRange(restMeterics.Take(config.MaxSamplesPerSend));
+                    request.Timeseries.AddRange(restMetrics.Take(config.MaxSamplesPerSend));
                     await SendRequest(config, uri, client, request);
                     sentCount += request.Timeseries.Count;
-                    restMeterics = restMeterics.Skip(config.MaxSamplesPerSend);
+                    restMetrics = restMetrics.Skip(config.MaxSamplesPerSend);
                 }
                 catch (Exception exception) when (!config.CancellationToken.IsCancellationRequested)
                 {
