@@ -3,8 +3,8 @@ using Agent.Plugins.MetricsFromStaticTargets.Models.TaskConfigs;
 namespace Agent.Plugins.MetricsFromStaticTargets.Services;
 
 /// <summary>
-/// Runs before any metrics cycle. Failure is reported only by throwing, so callers must catch
-/// ValidationException to stop the task.
+/// Runs before any metrics cycle. Failure is logged and then reported by throwing, so callers must
+/// catch StepFailedException to stop the task.
 /// </summary>
 public interface IConfigValidator
 {
@@ -14,6 +14,6 @@ public interface IConfigValidator
     /// </summary>
     /// <param name="config">The configuration to validate.</param>
     /// <param name="variables">Dictionary with variables for which you want to check the presence.</param>
-    /// <exception cref="System.ComponentModel.DataAnnotations.ValidationException">Throws an exception if any check fails.</exception>
+    /// <exception cref="StepFailedException">Throws an exception if any check fails.</exception>
     Task Validate(TaskConfig config, IDictionary<string, object> variables);
 }

@@ -38,7 +38,7 @@ public class MetricsProcessorConfig
     public string Target { get; set; }
     
     /// <summary>
-    /// Режим поиска имени метрики
+    /// Брать метки времени из источника
     /// </summary>
     public bool TimestampsConfig { get; set; }
     

@@ -22,7 +22,7 @@ public class ScrapeConfig
     public double ScrapeTimeoutSec => ScrapeTimeout.ToSeconds();
 
     /// <summary>
-    ///     Режим поиска имени метрики
+    ///     Брать метки времени из источника
     /// </summary>
     public bool TimestampsConfig { get; set; } = true;
 

@@ -13,8 +13,8 @@ public class EventLogger : IEventLogger
     private readonly JsonSerializerOptions _consoleSerializerOptions;
 
     /// <summary>
-    /// WriteIndented is set on the shared default options instance, so it also affects every other
-    /// user of those options.
+    /// WriteIndented is set on this logger's own copy of the default options, which every access
+    /// creates anew, so no other user of those options is affected.
     /// </summary>
     public EventLogger(ILogger<PluginTaskStrategy> logger)
     {
